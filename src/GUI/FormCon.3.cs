@@ -9,7 +9,7 @@ using System.Security.Principal;
 using System.Windows.Forms;
 using Garrovel.Xmltv.KissCon.Code;
 using Garrovel.Xmltv.KissCon.Tools;
-using Levenshtein;
+using Garrovel.Xmltv.Levenshtein;
 using Microsoft.Win32;
 using TMDbLib.Client;
 using TMDbLib.Objects.Search;
@@ -18,7 +18,6 @@ using Category = Garrovel.Xmltv.KissCon.Code.Category;
 using Movie = Garrovel.Xmltv.KissCon.Code.Movie;
 using Series = Garrovel.Xmltv.KissCon.Code.Series;
 using Show = Garrovel.Xmltv.KissCon.Code.Show;
-using Version = Garrovel.Xmltv.KissCon.Code.Version;
 
 namespace Garrovel.Xmltv.KissCon.GUI
 {
