@@ -58,7 +58,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
             {
                 // The air-time grid is a lazy filter over the data set, evaluated by the binding
                 // source, so it reflects the rows present when it is enumerated.
-                bindingSourceAirTimes.DataSource = tvdatenDataSet.TVDaten.Where(show.IsMatch);
+                bindingSourceAirTimes.DataSource = tvdatenDataSet.TVDaten.Where(show.IsMatch).ToList();
             }
             else
             {

@@ -78,8 +78,8 @@ namespace Garrovel.Xmltv.KissCon.GUI
             this.matchEpisodeDataGridViewTextBoxColumn = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.matchDistanceDataGridViewTextBoxColumn = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.imagePathDataGridViewTextBoxColumn = new System.Windows.Forms.DataGridViewTextBoxColumn();
-            this.bindingSourceEpisodes = new System.Windows.Forms.BindingSource(this.components);
             this.bindingSourceSeries = new System.Windows.Forms.BindingSource(this.components);
+            this.bindingSourceEpisodes = new System.Windows.Forms.BindingSource(this.components);
             this.groupBoxSeries = new System.Windows.Forms.GroupBox();
             this.comboBoxSeries = new System.Windows.Forms.ComboBox();
             this.panelSeries = new System.Windows.Forms.Panel();
@@ -136,8 +136,8 @@ namespace Garrovel.Xmltv.KissCon.GUI
             this.tabPageSeries.SuspendLayout();
             this.groupBoxEpisodes.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.dataGridViewEpisodes)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.bindingSourceEpisodes)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.bindingSourceSeries)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.bindingSourceEpisodes)).BeginInit();
             this.groupBoxSeries.SuspendLayout();
             this.panelSeries.SuspendLayout();
             this.tabPageTvm.SuspendLayout();
@@ -485,7 +485,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
             this.dataGridViewShows.DataSource = this.bindingSourceShows;
             this.dataGridViewShows.Dock = System.Windows.Forms.DockStyle.Fill;
             this.dataGridViewShows.Name = "dataGridViewShows";
-            this.dataGridViewShows.RowHeadersWidth = 20;
+            this.dataGridViewShows.RowHeadersVisible = false;
             this.dataGridViewShows.TabIndex = 1;
             this.dataGridViewShows.CellPainting += new System.Windows.Forms.DataGridViewCellPaintingEventHandler(this.dataGridViewShows_CellPainting);
             this.dataGridViewShows.CellPainting += new System.Windows.Forms.DataGridViewCellPaintingEventHandler(this.dataGridViewCategorySeries_CellPainting);
@@ -813,14 +813,14 @@ namespace Garrovel.Xmltv.KissCon.GUI
             this.imagePathDataGridViewTextBoxColumn.Name = "imagePathDataGridViewTextBoxColumn";
             this.imagePathDataGridViewTextBoxColumn.Width = 150;
             // 
-            // bindingSourceEpisodes
-            // 
-            this.bindingSourceEpisodes.DataMember = "Episodes";
-            this.bindingSourceEpisodes.DataSource = this.bindingSourceSeries;
-            // 
             // bindingSourceSeries
             // 
             this.bindingSourceSeries.DataSource = typeof(Garrovel.Xmltv.KissCon.Code.Series);
+            // 
+            // bindingSourceEpisodes
+            // 
+            this.bindingSourceEpisodes.DataSource = this.bindingSourceSeries;
+            this.bindingSourceEpisodes.DataMember = "Episodes";
             // 
             // groupBoxSeries
             // 
@@ -1006,8 +1006,8 @@ namespace Garrovel.Xmltv.KissCon.GUI
             // 
             // bindingSourceTvmShows
             // 
-            this.bindingSourceTvmShows.DataMember = "Shows";
             this.bindingSourceTvmShows.DataSource = this.bindingSourceTvmCategories;
+            this.bindingSourceTvmShows.DataMember = "Shows";
             // 
             // tvdatenDataSet
             // 
@@ -1074,8 +1074,8 @@ namespace Garrovel.Xmltv.KissCon.GUI
             this.tabPageSeries.ResumeLayout(false);
             this.groupBoxEpisodes.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.dataGridViewEpisodes)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.bindingSourceEpisodes)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.bindingSourceSeries)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.bindingSourceEpisodes)).EndInit();
             this.groupBoxSeries.ResumeLayout(false);
             this.panelSeries.ResumeLayout(false);
             this.tabPageTvm.ResumeLayout(false);

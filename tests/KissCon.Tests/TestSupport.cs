@@ -1,0 +1,136 @@
+using System;
+using System.Data.Common;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Garrovel.Xmltv.KissCon.Code;
+using Garrovel.Xmltv.KissCon.GUI;
+using Garrovel.Xmltv.KissCon.Properties;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Garrovel.Xmltv.KissCon.Tests
+{
+    /// <summary>
+    /// Puts the program's shared state back before each test: the settings in memory, the files of
+    /// the KissCon data folder, the static caches and lists.
+    /// </summary>
+    public abstract class KissTest : IDisposable
+    {
+        protected static readonly string Stubs = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "stubs");
+        protected readonly string Work = Path.Combine(Path.GetTempPath(), "kisscon-test-" + Guid.NewGuid().ToString("N"));
+        private FormCon _form;
+        private readonly System.Windows.Forms.Timer _messageBoxWatch = new System.Windows.Forms.Timer {Interval = 100};
+
+        /// <summary>
+        /// The answer given to every message box the program shows; their captions and texts are
+        /// kept in MessageBoxes.
+        /// </summary>
+        protected DialogResult Answer = DialogResult.No;
+        protected readonly System.Collections.Generic.List<string> MessageBoxes = new System.Collections.Generic.List<string>();
+
+        protected KissTest()
+        {
+            Directory.CreateDirectory(Work);
+            Settings.Default.Reload();
+            Settings.Default.UpdateMdb = false;
+            Settings.Default.UpdateWithTmDb = false;
+            Settings.Default.UseDvbLink = false;
+            Settings.Default.CustomClickfinderPath = Work;
+            Settings.Default.XmltvPath = Work;
+            if (FormCon.ApplicationDataInfo.Exists)
+                foreach (var file in FormCon.ApplicationDataInfo.GetFiles()) file.Delete();
+            FormCon.ApplicationDataInfo.Create();
+            foreach (var type in new[] {typeof(Series), typeof(Movie)})
+            foreach (var field in type.GetFields(BindingFlags.NonPublic | BindingFlags.Static).Where(f => f.Name.StartsWith("_local")))
+                field.SetValue(null, null);
+            Series.NameReplacements.Clear();
+            Category.AllShows.Clear();
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            _messageBoxWatch.Tick += (sender, args) =>
+            {
+                foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    MessageBoxes.Add(box.Text + ": " + box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(box));
+                    box.DialogResult = Answer;
+                }
+            };
+            _messageBoxWatch.Start();
+        }
+
+        public void Dispose()
+        {
+            _messageBoxWatch.Dispose();
+            _form?.Dispose();
+            Directory.Delete(Work, true);
+        }
+
+        /// <summary>
+        /// Makes the stand-in ClickFinder database tvdaten.mdb in the work folder from the SQL in
+        /// stubs/, with the extra statements given.
+        /// </summary>
+        protected void MakeDatabase(string extraSql = "")
+        {
+            var factory = DbProviderFactories.GetFactory("Mono.Data.Sqlite");
+            using (var connection = factory.CreateConnection())
+            {
+                connection.ConnectionString = "Data Source=" + Path.Combine(Work, "tvdaten.mdb");
+                connection.Open();
+                var command = connection.CreateCommand();
+                command.CommandText = File.ReadAllText(Path.Combine(Stubs, "tvdaten.sql")) + extraSql;
+                command.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>
+        /// Opens the main window as the program does, on a Windows Forms synchronization context.
+        /// </summary>
+        protected FormCon OpenForm(bool batch = false, bool upgrade = false)
+        {
+            _form = new FormCon(batch, false, upgrade);
+            _form.Show();
+            Application.DoEvents();
+            return _form;
+        }
+
+        protected static object Call(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(target, args);
+        }
+
+        protected static T Get<T>(object target, string field)
+        {
+            return (T)target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+        }
+
+        protected static void Pump(Func<bool> done, int seconds = 60)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (!done())
+            {
+                Assert.True(DateTime.Now < end, "Zeitüberschreitung");
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>
+        /// Clicks the generate button and waits until the run has ended; gives the run's text.
+        /// </summary>
+        protected string Generate(FormCon form)
+        {
+            var worker = Get<System.ComponentModel.BackgroundWorker>(form, "backgroundWorkerTransform");
+            var ended = false;
+            worker.RunWorkerCompleted += (sender, args) => ended = true;
+            Get<Button>(form, "buttonGenerate").PerformClick();
+            Pump(() => ended);
+            return Get<TextBox>(form, "textBoxProgress").Text;
+        }
+
+        protected static string DataPath(string name) => Path.Combine(FormCon.ApplicationDataInfo.FullName, name);
+    }
+}
