@@ -132,5 +132,75 @@ namespace Garrovel.Xmltv.KissCon.Tests
         }
 
         protected static string DataPath(string name) => Path.Combine(FormCon.ApplicationDataInfo.FullName, name);
+
+        /// <summary>
+        /// Holds or releases the Shift key in Mono's X11 keyboard state, as Control.ModifierKeys reads it.
+        /// </summary>
+        protected static void HoldShift(bool down)
+        {
+            var x11 = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUIX11");
+            var keyboard = x11.GetField("Keyboard", BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance)
+                .GetValue(x11.GetField("Instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
+            var keys = (byte[])keyboard.GetType().GetField("key_state_table", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(keyboard);
+            keys[(int)Keys.ShiftKey] = (byte)(down ? 0x80 : 0);
+        }
+    }
+
+    /// <summary>
+    /// A helper program of the tests (python3 from stubs/ or the standard library) on a free local
+    /// port, with everything it prints.
+    /// </summary>
+    public sealed class LocalServer : IDisposable
+    {
+        private readonly System.Diagnostics.Process _process;
+        private readonly System.Text.StringBuilder _output = new System.Text.StringBuilder();
+        public readonly int Port;
+
+        private LocalServer(string arguments)
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            Port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            _process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("python3", string.Format(arguments, Port))
+            {
+                UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
+            });
+            _process.OutputDataReceived += (sender, args) => { lock (_output) _output.AppendLine(args.Data); };
+            _process.ErrorDataReceived += (sender, args) => { };
+            _process.BeginOutputReadLine();
+            _process.BeginErrorReadLine();
+            for (var i = 0; i < 100; i++)
+                try
+                {
+                    using (new System.Net.Sockets.TcpClient("127.0.0.1", Port)) return;
+                }
+                catch (System.Net.Sockets.SocketException)
+                {
+                    Thread.Sleep(100);
+                }
+        }
+
+        /// <summary>Python's smtpd debugging server: prints every mail it gets.</summary>
+        public static LocalServer Mail() => new LocalServer("-u -m smtpd -n -c DebuggingServer 127.0.0.1:{0}");
+
+        /// <summary>The TheMovieDB stand-in of stubs/, answering from the given film file.</summary>
+        public static LocalServer TheMovieDb(string movies) =>
+            new LocalServer("\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "stubs", "tmdb_server.py") + "\" --port {0} --movies \"" + movies + "\"");
+
+        public string Output
+        {
+            get
+            {
+                Thread.Sleep(300);
+                lock (_output) return _output.ToString();
+            }
+        }
+
+        public void Dispose()
+        {
+            if (!_process.HasExited) _process.Kill();
+            _process.Dispose();
+        }
     }
 }
