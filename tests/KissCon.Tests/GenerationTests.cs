@@ -9,6 +9,18 @@ namespace Garrovel.Xmltv.KissCon.Tests
 {
     public class GenerationTests : KissTest
     {
+        /// <summary>
+        /// Mono's mail client has no Windows default credentials, so the mails go out with a login.
+        /// </summary>
+        private static void UseMailServer(LocalServer mail)
+        {
+            Settings.Default.SmtpHost = "127.0.0.1";
+            Settings.Default.SmtpPort = mail.Port;
+            Settings.Default.SmtpFrom = "kisscon@localhost";
+            Settings.Default.SmtpTo = "admin@localhost";
+            Settings.Default.SmtpUseLogin = true;
+        }
+
         [Fact]
         public void GenerateWritesValidXmltvReportsUnmappedGenresAndMailsSuccess()
         {
@@ -22,11 +34,7 @@ namespace Garrovel.Xmltv.KissCon.Tests
             Settings.Default.MappingsPathSubTree = Work;
             using (var mail = LocalServer.Mail())
             {
-                Settings.Default.SmtpHost = "127.0.0.1";
-                Settings.Default.SmtpPort = mail.Port;
-                Settings.Default.SmtpFrom = "kisscon@localhost";
-                Settings.Default.SmtpTo = "admin@localhost";
-                Settings.Default.SmtpUseLogin = true;
+                UseMailServer(mail);
                 Settings.Default.SmtpOnSuccess = true;
 
                 var text = Generate(OpenForm());
@@ -50,11 +58,7 @@ namespace Garrovel.Xmltv.KissCon.Tests
             Settings.Default.XmltvPath = Path.Combine(Work, "fehlt");
             using (var mail = LocalServer.Mail())
             {
-                Settings.Default.SmtpHost = "127.0.0.1";
-                Settings.Default.SmtpPort = mail.Port;
-                Settings.Default.SmtpFrom = "kisscon@localhost";
-                Settings.Default.SmtpTo = "admin@localhost";
-                Settings.Default.SmtpUseLogin = true;
+                UseMailServer(mail);
                 Settings.Default.SmtpOnEveryError = true;
 
                 var text = Generate(OpenForm());
