@@ -453,6 +453,15 @@ namespace Garrovel.Xmltv.KissCon.GUI
             }
         }
 
+        /// <summary>
+        /// The episodes grid shows the Episodes of the current series (Mono's BindingSource fails
+        /// when the episodes are bound by DataMember to a series list that is set later).
+        /// </summary>
+        private void bindingSourceSeries_CurrentChanged(object sender, EventArgs e)
+        {
+            bindingSourceEpisodes.DataSource = (bindingSourceSeries.Current as Series)?.Episodes ?? (object)typeof(Episode);
+        }
+
         private void SaveEitMapping()
         {
             try

@@ -816,11 +816,11 @@ namespace Garrovel.Xmltv.KissCon.GUI
             // bindingSourceSeries
             // 
             this.bindingSourceSeries.DataSource = typeof(Garrovel.Xmltv.KissCon.Code.Series);
+            this.bindingSourceSeries.CurrentChanged += new System.EventHandler(this.bindingSourceSeries_CurrentChanged);
             // 
             // bindingSourceEpisodes
             // 
-            this.bindingSourceEpisodes.DataSource = this.bindingSourceSeries;
-            this.bindingSourceEpisodes.DataMember = "Episodes";
+            this.bindingSourceEpisodes.DataSource = typeof(Garrovel.Xmltv.KissCon.Code.Episode);
             // 
             // groupBoxSeries
             // 

@@ -9,18 +9,6 @@ namespace Garrovel.Xmltv.KissCon.Tests
 {
     public class GenerationTests : KissTest
     {
-        /// <summary>
-        /// Mono's mail client has no Windows default credentials, so the mails go out with a login.
-        /// </summary>
-        private static void UseMailServer(LocalServer mail)
-        {
-            Settings.Default.SmtpHost = "127.0.0.1";
-            Settings.Default.SmtpPort = mail.Port;
-            Settings.Default.SmtpFrom = "kisscon@localhost";
-            Settings.Default.SmtpTo = "admin@localhost";
-            Settings.Default.SmtpUseLogin = true;
-        }
-
         [Fact]
         public void GenerateWritesValidXmltvReportsUnmappedGenresAndMailsSuccess()
         {

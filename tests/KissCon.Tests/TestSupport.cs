@@ -134,6 +134,18 @@ namespace Garrovel.Xmltv.KissCon.Tests
         protected static string DataPath(string name) => Path.Combine(FormCon.ApplicationDataInfo.FullName, name);
 
         /// <summary>
+        /// Mono's mail client has no Windows default credentials, so the mails go out with a login.
+        /// </summary>
+        protected static void UseMailServer(LocalServer mail)
+        {
+            Settings.Default.SmtpHost = "127.0.0.1";
+            Settings.Default.SmtpPort = mail.Port;
+            Settings.Default.SmtpFrom = "kisscon@localhost";
+            Settings.Default.SmtpTo = "admin@localhost";
+            Settings.Default.SmtpUseLogin = true;
+        }
+
+        /// <summary>
         /// Holds or releases the Shift key in Mono's X11 keyboard state, as Control.ModifierKeys reads it.
         /// </summary>
         protected static void HoldShift(bool down)
