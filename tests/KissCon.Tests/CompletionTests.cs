@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
-using System.Windows.Forms;
 using System.Xml.Linq;
 using Garrovel.Xmltv.KissCon.Code;
 using Garrovel.Xmltv.KissCon.GUI;
@@ -13,40 +12,14 @@ using Xunit;
 
 namespace Garrovel.Xmltv.KissCon.Tests
 {
-    public class CompletionTests : KissTest, IDisposable
+    public class CompletionTests : KissTest
     {
         private const string Rose = "https://image.tmdb.org/t/p/w500/nameOfTheRose.jpg";
         private const string ViVaFilm = "INSERT INTO TVDaten (SenderKennung, Sendung, Beginn, Ende, Originaltitel, Genre, Keywords, Film, Dauer, Herstellungsjahr) " +
                                         "VALUES ('VIVA', 'Stirb langsam', '2026-12-14 20:15:00', '2026-12-14 22:30:00', 'Die Hard', 'Action', 'Film', 1, '135 min', '1988');";
-        private readonly IWebProxy _proxy = WebRequest.DefaultWebProxy;
-        private readonly CultureInfo _culture = Thread.CurrentThread.CurrentCulture;
-
-        public CompletionTests()
-        {
-            // An earlier test's movie cache may still save itself from its finalizer.
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            File.Delete(FormCon.MovieCachePath);
-            RemoveTheTvDb();
-        }
-
-        public new void Dispose()
-        {
-            WebRequest.DefaultWebProxy = _proxy;
-            Thread.CurrentThread.CurrentCulture = _culture;
-            RemoveTheTvDb();
-            base.Dispose();
-        }
-
-        private static void RemoveTheTvDb()
-        {
-            if (Directory.Exists(DataPath("TheTVDB"))) Directory.Delete(DataPath("TheTVDB"), true);
-        }
-
         /// <summary>The TheTVDB folder with just these series files, and the config naming the genre "Krimi (Serie)".</summary>
         private static void TheTvDb(params string[] series)
         {
-            RemoveTheTvDb();
             var folder = Directory.CreateDirectory(DataPath("TheTVDB")).FullName;
             for (var i = 0; i < series.Length; i++) File.WriteAllText(Path.Combine(folder, i + ".xml"), series[i]);
             File.WriteAllText(DataPath("TheTvDbConfig.xml"), "<thetvdb><genres><genre>Krimi (Serie)</genre></genres><seriesTrue/><seriesFalse/></thetvdb>");

@@ -23,6 +23,8 @@ namespace Garrovel.Xmltv.KissCon.Tests
         protected static readonly string Stubs = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "stubs");
         protected readonly string Work = Path.Combine(Path.GetTempPath(), "kisscon-test-" + Guid.NewGuid().ToString("N"));
         private FormCon _form;
+        private readonly System.Net.IWebProxy _proxy = System.Net.WebRequest.DefaultWebProxy;
+        private readonly System.Globalization.CultureInfo _culture = Thread.CurrentThread.CurrentCulture;
         private readonly System.Windows.Forms.Timer _messageBoxWatch = new System.Windows.Forms.Timer {Interval = 100};
 
         /// <summary>
@@ -41,9 +43,12 @@ namespace Garrovel.Xmltv.KissCon.Tests
             Settings.Default.UseDvbLink = false;
             Settings.Default.CustomClickfinderPath = Work;
             Settings.Default.XmltvPath = Work;
-            if (FormCon.ApplicationDataInfo.Exists)
-                foreach (var file in FormCon.ApplicationDataInfo.GetFiles()) file.Delete();
+            // An earlier test's movie cache may still save itself from its finalizer.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             FormCon.ApplicationDataInfo.Create();
+            foreach (var file in FormCon.ApplicationDataInfo.GetFiles()) file.Delete();
+            foreach (var folder in FormCon.ApplicationDataInfo.GetDirectories()) folder.Delete(true);
             foreach (var type in new[] {typeof(Series), typeof(Movie)})
             foreach (var field in type.GetFields(BindingFlags.NonPublic | BindingFlags.Static).Where(f => f.Name.StartsWith("_local")))
                 field.SetValue(null, null);
@@ -63,6 +68,8 @@ namespace Garrovel.Xmltv.KissCon.Tests
 
         public void Dispose()
         {
+            System.Net.WebRequest.DefaultWebProxy = _proxy;
+            Thread.CurrentThread.CurrentCulture = _culture;
             _messageBoxWatch.Dispose();
             _form?.Dispose();
             Directory.Delete(Work, true);
