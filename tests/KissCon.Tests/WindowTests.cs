@@ -130,6 +130,10 @@ namespace Garrovel.Xmltv.KissCon.Tests
             Assert.Equal("Comedy", Find(form, "Krimi (Film)").EitGenre.ValueMember);
             Assert.Equal("Comedy", Find(form, "Krimi (Serie)").EitGenre.ValueMember);
             Assert.Equal("Detective / Thriller", Find(form, "Krimi").EitGenre.ValueMember);
+
+            var grid = Get<DataGridView>(form, "dataGridViewEitGenre");
+            grid.Sort(grid.Columns[0], ListSortDirection.Descending);
+            Assert.Equal(Enumerable.Reverse(CategoryNames(form)), Items<Category>(form, "bindingSourceCategory").Select(c => c.Name));
         }
 
         [Fact]
