@@ -56,8 +56,8 @@ namespace Garrovel.Xmltv.KissCon.GUI
             var show = (bindingSourceShows.Current as Show);
             if (show != null)
             {
-                // The air-time grid is a lazy filter over the data set, evaluated by the binding
-                // source, so it reflects the rows present when it is enumerated.
+                // The air-time grid gets the show's rows as a list: Mono's binding source cannot
+                // reset a lazy LINQ filter.
                 bindingSourceAirTimes.DataSource = tvdatenDataSet.TVDaten.Where(show.IsMatch).ToList();
             }
             else
