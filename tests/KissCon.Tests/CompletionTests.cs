@@ -42,9 +42,6 @@ namespace Garrovel.Xmltv.KissCon.Tests
                     (string)p.Element("icon")?.Attribute("src"), (string)p.Element("star-rating")?.Element("value")))
                 .ToArray();
 
-        private static void Restart(Type type, string field) =>
-            type.GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-
         [Fact]
         public void SeriesStepCompletesEpisodesFromTheTvDbAndReusesTheCacheWithoutIt()
         {
@@ -60,7 +57,7 @@ namespace Garrovel.Xmltv.KissCon.Tests
             Assert.Equal("3014", (string)cached.Attribute("matchEpisodeId"));
 
             TheTvDb();
-            Restart(typeof(Series), "_localSeriesCache");
+            ForgetCaches();
             text = Generate(form);
             Assert.DoesNotContain("[!]", text);
             Assert.Contains("S2E3 Schwarze Schafe|1.2.|https://thetvdb.com/banners/episodes/71470/2-3.jpg|", Programmes("Großstadtrevier"));
@@ -95,7 +92,7 @@ namespace Garrovel.Xmltv.KissCon.Tests
                 Assert.Equal("Der Name der Rose 1986 /nameOfTheRose.jpg", $"{cached.Attribute("name").Value} {cached.Attribute("year").Value} {cached.Attribute("imagePath").Value}");
                 var requests = server.Output;
 
-                Restart(typeof(Movie), "_localMovieCache");
+                ForgetCaches();
                 Assert.Contains("Fertig", Generate(form));
                 Assert.Equal(requests, server.Output);
                 Assert.Equal(new[] {"The Name of the Rose||" + Rose + "|7/10"}, Programmes("Der Name der Rose"));

@@ -49,9 +49,7 @@ namespace Garrovel.Xmltv.KissCon.Tests
             FormCon.ApplicationDataInfo.Create();
             foreach (var file in FormCon.ApplicationDataInfo.GetFiles()) file.Delete();
             foreach (var folder in FormCon.ApplicationDataInfo.GetDirectories()) folder.Delete(true);
-            foreach (var type in new[] {typeof(Series), typeof(Movie)})
-            foreach (var field in type.GetFields(BindingFlags.NonPublic | BindingFlags.Static).Where(f => f.Name.StartsWith("_local")))
-                field.SetValue(null, null);
+            ForgetCaches();
             Series.NameReplacements.Clear();
             Category.AllShows.Clear();
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
@@ -64,6 +62,16 @@ namespace Garrovel.Xmltv.KissCon.Tests
                 }
             };
             _messageBoxWatch.Start();
+        }
+
+        /// <summary>
+        /// Drops the local series and movie caches, so that the next use reads their files again.
+        /// </summary>
+        protected static void ForgetCaches()
+        {
+            foreach (var type in new[] {typeof(Series), typeof(Movie)})
+            foreach (var field in type.GetFields(BindingFlags.NonPublic | BindingFlags.Static).Where(f => f.Name.StartsWith("_local")))
+                field.SetValue(null, null);
         }
 
         public void Dispose()
