@@ -75,6 +75,8 @@ namespace Garrovel.Xmltv.KissCon.Tests
             var import = Path.Combine(Work, "import.xml");
             File.WriteAllText(import, "<seriesMapping><pair search=\"Soko\" replace=\"SOKO 5113\" /></seriesMapping>");
             var dialog = Get<OpenFileDialog>(form, "openFileDialogSeriesMapping");
+            // Mono's dialog would otherwise open in the folder it last showed, which may be gone.
+            dialog.InitialDirectory = Work;
             var answer = new Timer {Interval = 100};
             answer.Tick += (sender, args) =>
             {
