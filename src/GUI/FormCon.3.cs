@@ -183,6 +183,8 @@ namespace Garrovel.Xmltv.KissCon.GUI
                 if (!string.IsNullOrWhiteSpace(textBoxGenreFilter.Text))
                     result = result.Where(category => category.Name.ToLower().Contains(textBoxGenreFilter.Text.ToLower()));
 
+                // Mono's grid moves to the old position after the reset, which the new list may not have.
+                bindingSourceCategory.Position = 0;
                 bindingSourceCategory.DataSource = new SortableBindingList<Category>(result);
 
                 dataGridViewEitGenre.ResumeLayout(true);
@@ -229,6 +231,8 @@ namespace Garrovel.Xmltv.KissCon.GUI
                 if (!string.IsNullOrWhiteSpace(textBoxShowFilter.Text))
                     result = result.Where(show => show.Name.ToLower().Contains(textBoxShowFilter.Text.ToLower()));
 
+                // Mono's grid moves to the old position after the reset, which the new list may not have.
+                bindingSourceShows.Position = 0;
                 bindingSourceShows.DataSource = new SortableBindingList<Show>(result.OrderBy(element => element.Name));
 
                 dataGridViewShows.ResumeLayout(true);

@@ -57,7 +57,9 @@ namespace Garrovel.Xmltv.KissCon.GUI
             if (show != null)
             {
                 // The air-time grid gets the show's rows as a list: Mono's binding source cannot
-                // reset a lazy LINQ filter.
+                // reset a lazy LINQ filter, and Mono's grid moves to the old position after the
+                // reset, which the new list may not have.
+                bindingSourceAirTimes.Position = 0;
                 bindingSourceAirTimes.DataSource = tvdatenDataSet.TVDaten.Where(show.IsMatch).ToList();
             }
             else

@@ -455,10 +455,12 @@ namespace Garrovel.Xmltv.KissCon.GUI
 
         /// <summary>
         /// The episodes grid shows the Episodes of the current series (Mono's BindingSource fails
-        /// when the episodes are bound by DataMember to a series list that is set later).
+        /// when the episodes are bound by DataMember to a series list that is set later). Its grid
+        /// moves to the old position after the reset, which the new list may not have.
         /// </summary>
         private void bindingSourceSeries_CurrentChanged(object sender, EventArgs e)
         {
+            bindingSourceEpisodes.Position = 0;
             bindingSourceEpisodes.DataSource = (bindingSourceSeries.Current as Series)?.Episodes ?? (object)typeof(Episode);
         }
 

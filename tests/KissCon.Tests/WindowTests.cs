@@ -51,6 +51,15 @@ namespace Garrovel.Xmltv.KissCon.Tests
                 row.Selected = names.Contains(((Category)row.DataBoundItem).Name);
         }
 
+        /// <summary>
+        /// Makes the grid's row (by default its last) the current one, as a click on it does.
+        /// </summary>
+        private static void ClickRow(FormCon form, string grid, int index = -1)
+        {
+            var view = Get<DataGridView>(form, grid);
+            view.CurrentCell = view.Rows[index < 0 ? view.RowCount - 1 : index].Cells.Cast<DataGridViewCell>().First(cell => cell.Visible);
+        }
+
         [Fact]
         public void SettingsTabSwitchesModeSavesResetsImportsAndSendsTestMail()
         {
@@ -103,6 +112,31 @@ namespace Garrovel.Xmltv.KissCon.Tests
         }
 
         [Fact]
+        public void UpgradeStartAddsTheShippedNameReplacementsThatTheUserHasNot()
+        {
+            var userPath = DataPath(Settings.Default.SeriesMappingFileName);
+            File.WriteAllText(userPath, "<seriesMapping><pair search=\"Der Alte (1977)\" replace=\"Der Alte\" /></seriesMapping>");
+            // The runner may shadow-copy the program, so that no shipped file lies beside it.
+            var defaultPath = FormCon.DefaultSeriesMappingPath;
+            var shipped = File.Exists(defaultPath) ? File.ReadAllText(defaultPath) : null;
+            try
+            {
+                File.WriteAllText(defaultPath, "<seriesMapping><pair search=\"Polizeiruf\" replace=\"Polizeiruf 110\" />" +
+                                               "<pair search=\"Der Alte (1977)\" replace=\"Der Alte (anders)\" /></seriesMapping>");
+                var form = OpenForm(upgrade: true);
+                Get<TabControl>(form, "tabControlMain").SelectedTab = Get<TabPage>(form, "tabPageConfig");
+                Get<Button>(form, "buttonSaveSettings").PerformClick();
+            }
+            finally
+            {
+                if (shipped == null) File.Delete(defaultPath);
+                else File.WriteAllText(defaultPath, shipped);
+            }
+            Assert.Equal(new[] {"Der Alte (1977) → Der Alte", "Polizeiruf → Polizeiruf 110"},
+                XElement.Load(userPath).Elements("pair").Select(p => (string)p.Attribute("search") + " → " + (string)p.Attribute("replace")));
+        }
+
+        [Fact]
         public void MappingTabLoadsFiltersAndSetsEitGenreOnSelectedCategories()
         {
             var form = OpenMappingTab(QuizRow);
@@ -113,6 +147,7 @@ namespace Garrovel.Xmltv.KissCon.Tests
             Assert.Contains("Der Name der Rose", shows);
             Assert.Contains("Großstadtrevier", shows);
 
+            ClickRow(form, "dataGridViewEitGenre");
             Get<TextBox>(form, "textBoxGenreFilter").Text = "krimi";
             Assert.Equal(new[] {"Krimi", "Krimi (Film)", "Krimi (Serie)"}, CategoryNames(form));
             Get<TextBox>(form, "textBoxGenreFilter").Text = "";
@@ -121,6 +156,8 @@ namespace Garrovel.Xmltv.KissCon.Tests
             Get<CheckBox>(form, "checkBoxUseCategoriesAsFilter").Checked = true;
             Assert.Equal(new[] {"Wer weiß es?"}, Items<Show>(form, "bindingSourceShows").Select(s => s.Name));
             Get<CheckBox>(form, "checkBoxUseCategoriesAsFilter").Checked = false;
+            ClickRow(form, "dataGridViewShows", Items<Show>(form, "bindingSourceShows").ToList().FindIndex(s => s.Name == "Großstadtrevier"));
+            ClickRow(form, "dataGridViewShowCategories");
             Get<TextBox>(form, "textBoxShowFilter").Text = "rose";
             Assert.Equal(new[] {"Der Name der Rose"}, Items<Show>(form, "bindingSourceShows").Select(s => s.Name));
             Assert.Single(Get<BindingSource>(form, "bindingSourceAirTimes").List);
@@ -145,6 +182,7 @@ namespace Garrovel.Xmltv.KissCon.Tests
             Find(form, "Krimi (Film)").EitGenre = Category.EitGenres.Single(g => g.ValueMember == "Comedy");
             Find(form, "Krimi (Serie)").TheTVDB = true;
             Category.AllShows.Single(s => s.Name == "Musikvideos").TheTvDb = false;
+            ClickRow(form, "dataGridViewEitGenre");
             SelectRows(form, "Quiz", "Western (Film)");
             Raise(Get<DataGridView>(form, "dataGridViewEitGenre"), "OnKeyUp", new KeyEventArgs(Keys.Delete));
             Assert.DoesNotContain("Quiz", CategoryNames(form));
@@ -188,7 +226,8 @@ namespace Garrovel.Xmltv.KissCon.Tests
         [Fact]
         public void ShiftDoubleClickShowsSeriesCacheAndSaveWritesItBack()
         {
-            MakeDatabase();
+            MakeDatabase("INSERT INTO TVDaten (SenderKennung, Sendung, Beginn, Ende, Originaltitel, Genre, Keywords, Dauer) " +
+                         "VALUES ('ARD', 'Tatort', '2026-12-16 20:15:00', '2026-12-16 21:45:00', 'S01E01 Taxi nach Leipzig', 'Krimi', 'Serie', '90 min');");
             var form = OpenForm();
             Assert.Contains("Fertig", Generate(form));
             var tabs = Get<TabControl>(form, "tabControlMain");
@@ -213,6 +252,9 @@ namespace Garrovel.Xmltv.KissCon.Tests
             var episodes = Get<DataGridView>(form, "dataGridViewEpisodes").Rows.Cast<DataGridViewRow>()
                 .Select(row => ((Episode)row.DataBoundItem).Name).ToArray();
             Assert.Equal(new[] {"Neue Wege", "Schwarze Schafe"}, episodes);
+            ClickRow(form, "dataGridViewEpisodes");
+            Get<ComboBox>(form, "comboBoxSeries").SelectedIndex = Items<Series>(form, "bindingSourceSeries").ToList().FindIndex(s => s.Name == "Tatort");
+            Assert.Equal("Taxi nach Leipzig", Get<BindingSource>(form, "bindingSourceEpisodes").List.Cast<Episode>().Single().Name);
 
             var episode = series.Episodes.Single(e => e.Name == "Neue Wege");
             episode.TVDBSeries = "Großstadtrevier (1986)";
