@@ -18,7 +18,10 @@ namespace Garrovel.Xmltv.KissCon.Code
         {
             try
             {
-                var msg = new MailMessage();
+                // The message and its attachments are disposed on leaving, sent or not, so the
+                // attached files are closed (Mono's MailMessage does not dispose its attachments).
+                using var msg = new MailMessage();
+                using var attachments = msg.Attachments;
                 foreach (var receiver in receivers.Split(new[] { ';', ',', ' ' }, StringSplitOptions.RemoveEmptyEntries))
                 {
                     msg.To.Add(receiver.Trim());

@@ -645,14 +645,11 @@ namespace Garrovel.Xmltv.KissCon.Code
 
                 #region Vote normalisieren auf WMC
 
-                // Only movies that have at least one TMDb-rated row are normalised here, but all
-                // of their complete rows go through the bands. A complete row that kept a
-                // non-negative Interessant reads as a votedRating of zero or below and ends up at
-                // 0.
+                // Only the complete rows with a TMDb rating (a negative Interessant) go through
+                // the bands; the others keep their Interessant.
                 if (Settings.Default.TmDbVoteConvert2Wmc)
                     foreach (var row in
-                        allMovies.Where(movie => movie.CompleteRows.Any(row => row.Interessant < 0))
-                            .SelectMany(movie => movie.CompleteRows))
+                        allMovies.SelectMany(movie => movie.CompleteRows).Where(row => row.Interessant < 0))
                     {
                         // Interessant holds the TMDb vote average times ten and negated, so a vote
                         // of 7.3 is stored as -73 and is read back here as 7.3. Each threshold
@@ -1165,11 +1162,8 @@ namespace Garrovel.Xmltv.KissCon.Code
                     OmitXmlDeclaration = false,
                     Encoding = new UTF8Encoding(Settings.Default.Encode4Windows)
                 };
-                var xmlWriter = XmlWriter.Create(XmltvFilePath, xmlSettings);
-                xmlTransformer.Transform(TvdatenXmlPath, xmlParameters, xmlWriter); //XmlTVschreiben
-                // If Transform throws, the writer is not closed and the partly written file stays
-                // locked until it is collected.
-                xmlWriter.Close();
+                using (var xmlWriter = XmlWriter.Create(XmltvFilePath, xmlSettings))
+                    xmlTransformer.Transform(TvdatenXmlPath, xmlParameters, xmlWriter); //XmlTVschreiben
                 return true;
             }
             catch (Exception ex)
@@ -1276,12 +1270,11 @@ namespace Garrovel.Xmltv.KissCon.Code
                     hasErrors = true;
                     _backgroundWorkerTransform.ReportProgress(-1, $"DTD-Fehler: {args.Message}");
                 };
-                // If reading throws, the reader stays open and DtdTest.xml is not deleted.
-                var reader = XmlReader.Create(path, settings);
-                while (reader.Read())
-                {
-                }
-                reader.Close();
+                // If reading throws, the reader is closed and DtdTest.xml is not deleted.
+                using (var reader = XmlReader.Create(path, settings))
+                    while (reader.Read())
+                    {
+                    }
                 File.Delete(path);
                 return !hasErrors;
             }
@@ -1368,17 +1361,17 @@ namespace Garrovel.Xmltv.KissCon.Code
                 _backgroundWorkerTransform.ReportProgress(75, "XML nach XmlTV transformieren...");
                 if (!Transform2Xmltv()) return;
 
-                // When DtdValidationCanCancel is off, validation is skipped entirely, not just
-                // made non-blocking.
-                if (Settings.Default.DtdValidationCanCancel && !ValidateXmltv()) return;
+                // When DtdValidationCanCancel is off, validation errors are reported but do not
+                // stop the run.
+                if (!ValidateXmltv() && Settings.Default.DtdValidationCanCancel) return;
 
                 _backgroundWorkerTransform.ReportProgress(90, "XmlTV ins Zielverzeichnis kopieren");
                 if (!CopyXmltv2Destination()) return;
 
                 _backgroundWorkerTransform.ReportProgress(95, "DVBLink-Mapping abgleichen");
                 // The mapping check reads the XMLTV file written above, so it has to run after the
-                // transform.
-                if (Settings.Default.UseDvbLink && !CheckDvbLinkMapping()) return;
+                // transform. Without DVBLink it checks against a local mapping file, if there is one.
+                if ((Settings.Default.UseDvbLink || File.Exists(LocalMappingPath)) && !CheckDvbLinkMapping()) return;
 
                 exit = false;
             }
@@ -1409,7 +1402,7 @@ namespace Garrovel.Xmltv.KissCon.Code
                 {
                     // A genre with no configured mapping falls back to the first EIT genre in the
                     // list. If that list is empty, the group is left unchanged.
-                    var eitGenre = categories.FirstOrDefault(category => category.Name == genreGroup.Key)?.EitGenre ??
+                    var eitGenre = categories.FirstOrDefault(category => category.Name == genreGroup.Key.SurroundCategory())?.EitGenre ??
                                    Category.EitGenres.FirstOrDefault();
                     if (eitGenre != null)
                     {
@@ -1665,7 +1658,7 @@ namespace Garrovel.Xmltv.KissCon.Code
                 {
                     var cat =
                         categories.FirstOrDefault(
-                            c => c.Name == tvmGenre.Attributes["name"].Value.SurroundCategory());
+                            c => c.Name == tvmGenre.Attributes["name"].Value);
                     if (cat != null)
                     {
                         cat.EitGenre = Category.EitGenres.FirstOrDefault(genre => genre.ValueMember == tvmGenre.InnerText.Trim()) ?? Category.EitGenres.FirstOrDefault();

@@ -33,7 +33,15 @@ namespace Garrovel.Xmltv.KissCon.Code
         /// </summary>
         ~MovieCache()
         {
-            Save();
+            try
+            {
+                Save();
+            }
+            catch (Exception ex)
+            {
+                // An exception on the finalizer thread would end the program.
+                Console.WriteLine(ex);
+            }
         }
 
         public BindingList<Movie> Movies { get; private set; }
@@ -119,9 +127,9 @@ namespace Garrovel.Xmltv.KissCon.Code
                                 && !string.IsNullOrWhiteSpace(starRatingCountAttribute)
                                 && Convert.ToInt32(starRatingCountAttribute) > Settings.Default.TmDbMinVoteCount)
                             {
-                                // The rating is parsed with a comma as decimal separator, then
+                                // The rating is stored with a dot as decimal separator, then
                                 // scaled by ten and negated. For example, 7.3 gives -73.
-                                row.Interessant = -Convert.ToInt32(Convert.ToDouble(starRatingAttribute.Replace(".", ",")) * 10.0);
+                                row.Interessant = -Convert.ToInt32(Convert.ToDouble(starRatingAttribute, System.Globalization.CultureInfo.InvariantCulture) * 10.0);
                                 vote = true;
                             }
                         }
@@ -196,7 +204,7 @@ namespace Garrovel.Xmltv.KissCon.Code
                         movie.MatchDistance = Convert.ToInt32(attribute.Value);
                     attribute = movieElement.Attribute("starRating");
                     if (attribute != null)
-                        movie.StarRating = Convert.ToDouble(attribute.Value);
+                        movie.StarRating = Convert.ToDouble(attribute.Value, System.Globalization.CultureInfo.InvariantCulture);
                     attribute = movieElement.Attribute("starRatingCount");
                     if (attribute != null)
                         movie.StarRatingCount = Convert.ToInt32(attribute.Value);
@@ -239,7 +247,8 @@ namespace Garrovel.Xmltv.KissCon.Code
                         }
                         Console.WriteLine(ex);
                         _movieElement = null;
-                        // file wohl defekt, rename
+                        // file wohl defekt, rename (replacing an older broken copy)
+                        File.Delete(_cachePath + ".err");
                         File.Move(_cachePath, _cachePath + ".err");
                     }
                 }

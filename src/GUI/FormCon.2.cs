@@ -302,7 +302,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
                 if (Properties.Settings.Default.TmDbVoteConvert2Wmc)
                 {
                     // Vereinheitliche Einträge mit Vote-Bewertung W-MC
-                    foreach (var row in movies.Where(movie => movie.CompleteRows.Any(row => row.Interessant < 0)).SelectMany(movie => movie.CompleteRows))
+                    foreach (var row in movies.SelectMany(movie => movie.CompleteRows).Where(row => row.Interessant < 0))
                     {
                         double dVote = row.Interessant * -0.1;
                         if (dVote < Properties.Settings.Default.TmDbVoteMin05) row.Interessant = 0;

@@ -50,10 +50,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
                 // after the updates, so they show what is still missing.
                 foreach (var series in allSerien.Where(series => !series.Complete))
                     series.Update();   
-                // The TheTVDB cache is closed only when it was opened above, and the local cache
-                // is saved on every successful run.
-                if (Properties.Settings.Default.UpdateWithTheTvDb)
-                    Series.TvDb.CloseCache();
+                // The local cache is saved on every successful run.
                 Series.LocalSeriesCache.Save();
                 _seriesWithoutInfo = allSerien.Count(series => !series.Complete);
                 _episodesWithoutInfo =
@@ -76,6 +73,12 @@ namespace Garrovel.Xmltv.KissCon.GUI
                 // Returning false tells the caller this step failed.
                 backgroundWorkerTransform.ReportProgress(-1, e.ToString());
                 return false;
+            }
+            finally
+            {
+                // The TheTVDB cache is closed whenever it was opened above, also after an error.
+                if (Properties.Settings.Default.UpdateWithTheTvDb)
+                    Series.TvDb.CloseCache();
             }
         }
 

@@ -19,13 +19,13 @@ namespace Garrovel.Xmltv.KissCon.GUI
         {
             try
             {
-                // In batch mode the form closes after a one-second pause; the lines after Close
-                // still run on the now-closing form.
+                // In batch mode the form closes after a one-second pause, and nothing more is done.
                 if (_runBatch)
                 {
                     // The pause blocks the UI thread, since this handler runs on it.
                     Thread.Sleep(1000);
                     Close();
+                    return;
                 }
                 // Mappings are rebuilt before the controls are re-enabled so the mapping and
                 // config tabs show the data the transform just produced.
@@ -255,27 +255,28 @@ namespace Garrovel.Xmltv.KissCon.GUI
             // Series with unmatched episodes get a beige background unless the item has focus,
             // where the focus colour is kept.
             if (!e.State.HasFlag(DrawItemState.Focus) && !series.AllEpisodeHavesMatches)
-                    graphics.FillRectangle(new SolidBrush(Color.Beige), rect);
+                    graphics.FillRectangle(Brushes.Beige, rect);
 
                 graphics.DrawImage((series.AllEpisodeHavesMatches
                                     ? Properties.Resources.OK
                                     : Properties.Resources.Warning),
                                    rect.X + 3,
                                    rect.Y + 3);
+                using (var textBrush = new SolidBrush((series.AllEpisodeHavesMatches
+                                                           ? Color.DimGray
+                                                           : e.ForeColor)))
+                {
                 graphics.DrawString(series.Name,
                                     e.Font,
-                                    new SolidBrush((series.AllEpisodeHavesMatches
-                                                        ? Color.DimGray
-                                                        : e.ForeColor)),
+                                    textBrush,
                                     rect.X + 25,
                                     rect.Y);
                 graphics.DrawString(series.MatchRate,
                                     e.Font,
-                                    new SolidBrush((series.AllEpisodeHavesMatches
-                                                        ? Color.DimGray
-                                                        : e.ForeColor)),
+                                    textBrush,
                                     rect.X + 30,
                                     rect.Y + 12);
+                }
 
             e.DrawFocusRectangle();
             }

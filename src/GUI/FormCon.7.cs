@@ -61,13 +61,15 @@ namespace Garrovel.Xmltv.KissCon.GUI
                 backgroundWorkerTransform.ReportProgress(75, "XML nach XmlTV transformieren...");
                 if (!Transform2Xmltv()) return;
 
-                if (Settings.Default.DtdValidationCanCancel && !ValidateXmltv()) return;
+                // Without DtdValidationCanCancel, validation errors are reported but do not stop the run.
+                if (!ValidateXmltv() && Settings.Default.DtdValidationCanCancel) return;
 
                 backgroundWorkerTransform.ReportProgress(90, "XmlTV ins Zielverzeichnis kopieren");
                 if (!CopyXmltv2Destination()) return;
 
                 backgroundWorkerTransform.ReportProgress(95, "DVBLink-Mapping abgleichen");
-                if (Settings.Default.UseDvbLink && !CheckDvbLinkMapping()) return;
+                // Without DVBLink the genres are checked against a local mapping file, if there is one.
+                if ((Settings.Default.UseDvbLink || File.Exists(LocalMappingPath)) && !CheckDvbLinkMapping()) return;
 
                 exit = false;
             }
@@ -295,8 +297,9 @@ namespace Garrovel.Xmltv.KissCon.GUI
                 LoadEit(EitPath, categories);
                 foreach (var genreGroup in tvdatenDataSet.TVDaten.GroupBy(row => row.GetExtendedGenre()))
                 {
-                    // A genre without a mapping gets the first EIT genre, the "not mapped" one.
-                    var eitGenre = categories.FirstOrDefault(category => category.Name == genreGroup.Key)?.EitGenre ??
+                    // A genre without a mapping gets the first EIT genre, the "not mapped" one. The
+                    // mapping's names carry the surround characters when SurroundCategory is set.
+                    var eitGenre = categories.FirstOrDefault(category => category.Name == genreGroup.Key.SurroundCategory())?.EitGenre ??
                                    Category.EitGenres.FirstOrDefault();
                     if (eitGenre != null)
                     {
