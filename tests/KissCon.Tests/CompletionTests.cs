@@ -79,8 +79,8 @@ namespace Garrovel.Xmltv.KissCon.Tests
         [Fact]
         public void FilmStepAddsPosterAndVoteAndTakesThemFromTheCacheNextTime()
         {
-            // MovieCache reads the stored vote as German text ("7,3").
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            // The cached vote ("7.3") is read the same in a culture with a decimal dot or comma.
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
             using (var server = LocalServer.TheMovieDb(Path.Combine(Stubs, "tmdb_movies.json")))
             {
                 UseTheMovieDb(server.Port);
@@ -97,6 +97,21 @@ namespace Garrovel.Xmltv.KissCon.Tests
                 Assert.Equal(requests, server.Output);
                 Assert.Equal(new[] {"The Name of the Rose||" + Rose + "|7/10"}, Programmes("Der Name der Rose"));
             }
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            Assert.Equal(7.3, new MovieCache(DataPath("MovieCache.xml")).Movies.Single().StarRating);
+        }
+
+        [Fact]
+        public void MovieCacheWhoseFolderIsGoneIsFinalizedWithoutEndingTheProgram()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Work, "cache"));
+            // Made on a thread of its own, so that no stack keeps the cache alive.
+            var thread = new Thread(() => new MovieCache(Path.Combine(folder.FullName, "MovieCache.xml")));
+            thread.Start();
+            thread.Join();
+            folder.Delete(true);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
         }
 
         [Fact]

@@ -32,11 +32,21 @@ namespace Garrovel.Xmltv.KissCon.Tests
                 Assert.Contains("kein Mapping für Genre: Music / Ballet / Dance", text);
                 Assert.Contains("Subject: KissCon - Erfolg :-)", mail.Output);
             }
+            // The mail has let go of its attachment.
+            using (File.Open(DataPath("LOG.txt"), FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
             Assert.True(File.Exists(DataPath(Settings.Default.XmltvFileName)));
             var programmes = XDocument.Load(Path.Combine(Work, Settings.Default.XmltvFileName)).Root.Elements("programme").ToList();
             Assert.Contains(programmes, p => (string)p.Element("title") == "Der Name der Rose" && (string)p.Element("date") == "1986");
             Assert.Contains(programmes, p => (string)p.Element("title") == "Großstadtrevier" && (string)p.Element("episode-num") == "1.2.");
             Assert.Contains("Music / Ballet / Dance", File.ReadAllText(DataPath(Settings.Default.UnmappedFileName)));
+        }
+
+        [Fact]
+        public void SurroundedGenreNamesGetTheirEitGenre()
+        {
+            MakeDatabase();
+            Settings.Default.SurroundCategory = true;
+            Assert.Contains("TVM-Genre 'Krimi (Film)' durch EIT-Genre 'Detective / Thriller' ersetzt", Generate(OpenForm()));
         }
 
         [Fact]
