@@ -698,7 +698,7 @@ namespace Garrovel.Xmltv.KissCon.Code
                 {
                     // Reading IsCacheInitialised is done only to trigger the TheTVDB cache setup
                     // before the series are updated. The value itself is not used. The cache is
-                    // closed again after the updates.
+                    // closed again after the updates, also after an error.
                     var init = Series.TvDb.IsCacheInitialised;
                 }
                 _backgroundWorkerTransform.ReportProgress(55, "Liste der Serien und Folgen einlesen...");
@@ -708,7 +708,6 @@ namespace Garrovel.Xmltv.KissCon.Code
                 if (allSeries == null) return true;
                 _backgroundWorkerTransform.ReportProgress(60, $">> verbleibend -> Serien: {allSeries.Count(series => !series.Complete)} Info:{allSeries.Sum(series => series.Episodes.Count(episode => !episode.Complete && !episode.OnlyImageMissing))} Bild:{allSeries.Sum(series => series.Episodes.Count(episode => !episode.Complete && episode.OnlyImageMissing))}");
                 foreach (var series in allSeries.Where(series => !series.Complete)) series.Update();
-                if (Settings.Default.UpdateWithTheTvDb) Series.TvDb.CloseCache();
                 Series.LocalSeriesCache.Save();
 
                 _seriesWithoutInfo = allSeries.Count(series => !series.Complete);
@@ -722,6 +721,10 @@ namespace Garrovel.Xmltv.KissCon.Code
                 if (Debugger.IsAttached) Debugger.Break();
                 _backgroundWorkerTransform.ReportProgress(-1, ex.ToString());
                 return false;
+            }
+            finally
+            {
+                if (Settings.Default.UpdateWithTheTvDb) Series.TvDb.CloseCache();
             }
         }
 
