@@ -238,7 +238,7 @@ namespace Garrovel.Xmltv.KissCon.Code
             }
         }
 
-        internal void LoadDefaulEitMapping(bool overwrite = false)
+        internal void LoadDefaultEitMapping(bool overwrite = false)
         {
             try
             {
@@ -757,9 +757,9 @@ namespace Garrovel.Xmltv.KissCon.Code
                         // The part after the last '-' with ".jpg" removed must be an integer above
                         // 1000000 to keep the picture. It is then rewritten to the "D1_<id>.jpg"
                         // form, and any other picture name is cleared.
-                        var sender = row.Bilddateiname.Substring(row.Bilddateiname.LastIndexOf("-", StringComparison.Ordinal) + 1).Replace(".jpg", string.Empty);
-                        int senderId;
-                        row.Bilddateiname = int.TryParse(sender, out senderId) && senderId > 1000000 ? @"D1_" + sender + ".jpg" : string.Empty;
+                        var pictureName = row.Bilddateiname.Substring(row.Bilddateiname.LastIndexOf("-", StringComparison.Ordinal) + 1).Replace(".jpg", string.Empty);
+                        int pictureNumber;
+                        row.Bilddateiname = int.TryParse(pictureName, out pictureNumber) && pictureNumber > 1000000 ? @"D1_" + pictureName + ".jpg" : string.Empty;
                     }
                 }
                 
@@ -851,7 +851,7 @@ namespace Garrovel.Xmltv.KissCon.Code
                 // The description patterns are tried from most to least specific: "episode of
                 // season N" first, then "episode" alone, then "N. Staffel, Folge M". Where no
                 // season is captured, the season defaults to 1.
-                var regSeria = new Regex(@"^S(?<season>\d+)E(?<episode>\d+)(?<title>.*)");
+                var regTitle = new Regex(@"^S(?<season>\d+)E(?<episode>\d+)(?<title>.*)");
                 var regStaffel = new Regex(@"^(?<season>\d+)\. Staffel, Folge (?<episode>\d+):(?<description>.*)");
                 var regEpisodeSaison = new Regex(@"^(?<description>.*)<br><br>Dies ist die (?<episode>\d+)\. Episode der (?<season>\d+)\. Staffel\.$");
                 var regEpisode = new Regex(@"^(?<description>.*)<br><br>Dies ist die (?<episode>\d+)\. Episode\.$");
@@ -894,7 +894,7 @@ namespace Garrovel.Xmltv.KissCon.Code
                         var title = row.Originaltitel;
                         if (!string.IsNullOrWhiteSpace(title))
                         {
-                            var match = regSeria.Match(title);
+                            var match = regTitle.Match(title);
                             if (match.Success)
                             {
                                 // The season and episode from the original title are used only
@@ -1473,10 +1473,10 @@ namespace Garrovel.Xmltv.KissCon.Code
         {
             // This runs on the UI thread after DoWork ends, including when DoWork threw an
             // exception.
-            RunCompletd?.Invoke(this, EventArgs.Empty);
+            RunCompleted?.Invoke(this, EventArgs.Empty);
         }
 
-        public event EventHandler RunCompletd;
+        public event EventHandler RunCompleted;
 
         internal void SaveTheTVDBConfig()
         {

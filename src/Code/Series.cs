@@ -86,7 +86,7 @@ namespace Garrovel.Xmltv.KissCon.Code
             get { return Episodes.All(episode => episode.Complete); }
         }
 
-        public bool AllEpisodeHavesMatches
+        public bool AllEpisodesHaveMatches
         {
             get { return Episodes.All(episode => episode.HasMatch); }
         }
@@ -105,7 +105,7 @@ namespace Garrovel.Xmltv.KissCon.Code
         /// Adds the pairs of the file &lt;seriesMapping&gt;&lt;pair search="…" replace="…" /&gt;
         /// whose Search is not listed yet. A missing file adds nothing.
         /// </summary>
-        internal static void LoadNameReplacments(string path)
+        internal static void LoadNameReplacements(string path)
         {
             if (!File.Exists(path))
                 return;

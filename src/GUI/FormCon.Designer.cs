@@ -11,7 +11,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
             this.tabControlMain = new System.Windows.Forms.TabControl();
             this.tabPageConverter = new System.Windows.Forms.TabPage();
             this.textBoxProgress = new System.Windows.Forms.TextBox();
-            this.panelRunSeperator = new System.Windows.Forms.Panel();
+            this.panelRunSeparator = new System.Windows.Forms.Panel();
             this.panelConverter = new System.Windows.Forms.Panel();
             this.progressBarTransform = new System.Windows.Forms.ProgressBar();
             this.buttonGenerate = new System.Windows.Forms.Button();
@@ -24,7 +24,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
             this.buttonSaveSettings = new System.Windows.Forms.Button();
             this.buttonResetSettings = new System.Windows.Forms.Button();
             this.buttonImportSeriesMapping = new System.Windows.Forms.Button();
-            this.button1 = new System.Windows.Forms.Button();
+            this.buttonTestMail = new System.Windows.Forms.Button();
             this.tabPageMapping = new System.Windows.Forms.TabPage();
             this.splitContainerMapping = new System.Windows.Forms.SplitContainer();
             this.dataGridViewEitGenre = new System.Windows.Forms.DataGridView();
@@ -38,7 +38,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
             this.panelCategoryFilter = new System.Windows.Forms.Panel();
             this.textBoxGenreFilter = new System.Windows.Forms.TextBox();
             this.checkBoxFilterUnmapped = new System.Windows.Forms.CheckBox();
-            this.splitContainer1 = new System.Windows.Forms.SplitContainer();
+            this.splitContainerShows = new System.Windows.Forms.SplitContainer();
             this.dataGridViewShows = new System.Windows.Forms.DataGridView();
             this.TheTvDbCombined = new System.Windows.Forms.DataGridViewCheckBoxColumn();
             this.nameDataGridViewTextBoxColumn2 = new System.Windows.Forms.DataGridViewTextBoxColumn();
@@ -85,7 +85,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
             this.panelSeries = new System.Windows.Forms.Panel();
             this.buttonSaveCache = new System.Windows.Forms.Button();
             this.tabPageTvm = new System.Windows.Forms.TabPage();
-            this.splitContainer2 = new System.Windows.Forms.SplitContainer();
+            this.splitContainerTvm = new System.Windows.Forms.SplitContainer();
             this.dataGridViewTvmCategories = new System.Windows.Forms.DataGridView();
             this.genreDataGridViewTextBoxColumn1 = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.categoriesDataGridViewTextBoxColumn = new System.Windows.Forms.DataGridViewTextBoxColumn();
@@ -123,10 +123,10 @@ namespace Garrovel.Xmltv.KissCon.GUI
             ((System.ComponentModel.ISupportInitialize)(this.bindingSourceCategory)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.bindingSourceEitGenres)).BeginInit();
             this.panelCategoryFilter.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.splitContainer1)).BeginInit();
-            this.splitContainer1.Panel1.SuspendLayout();
-            this.splitContainer1.Panel2.SuspendLayout();
-            this.splitContainer1.SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.splitContainerShows)).BeginInit();
+            this.splitContainerShows.Panel1.SuspendLayout();
+            this.splitContainerShows.Panel2.SuspendLayout();
+            this.splitContainerShows.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.dataGridViewShows)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.bindingSourceShows)).BeginInit();
             this.panelShowFilter.SuspendLayout();
@@ -141,10 +141,10 @@ namespace Garrovel.Xmltv.KissCon.GUI
             this.groupBoxSeries.SuspendLayout();
             this.panelSeries.SuspendLayout();
             this.tabPageTvm.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.splitContainer2)).BeginInit();
-            this.splitContainer2.Panel1.SuspendLayout();
-            this.splitContainer2.Panel2.SuspendLayout();
-            this.splitContainer2.SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.splitContainerTvm)).BeginInit();
+            this.splitContainerTvm.Panel1.SuspendLayout();
+            this.splitContainerTvm.Panel2.SuspendLayout();
+            this.splitContainerTvm.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.dataGridViewTvmCategories)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.bindingSourceTvmCategories)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.dataGridViewTvmShows)).BeginInit();
@@ -169,7 +169,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
             // tabPageConverter
             // 
             this.tabPageConverter.Controls.Add(this.textBoxProgress);
-            this.tabPageConverter.Controls.Add(this.panelRunSeperator);
+            this.tabPageConverter.Controls.Add(this.panelRunSeparator);
             this.tabPageConverter.Controls.Add(this.panelConverter);
             this.tabPageConverter.Name = "tabPageConverter";
             this.tabPageConverter.Padding = new System.Windows.Forms.Padding(3);
@@ -186,12 +186,12 @@ namespace Garrovel.Xmltv.KissCon.GUI
             this.textBoxProgress.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
             this.textBoxProgress.TabIndex = 2;
             // 
-            // panelRunSeperator
+            // panelRunSeparator
             // 
-            this.panelRunSeperator.Dock = System.Windows.Forms.DockStyle.Top;
-            this.panelRunSeperator.Name = "panelRunSeperator";
-            this.panelRunSeperator.Size = new System.Drawing.Size(886, 6);
-            this.panelRunSeperator.TabIndex = 1;
+            this.panelRunSeparator.Dock = System.Windows.Forms.DockStyle.Top;
+            this.panelRunSeparator.Name = "panelRunSeparator";
+            this.panelRunSeparator.Size = new System.Drawing.Size(886, 6);
+            this.panelRunSeparator.TabIndex = 1;
             // 
             // panelConverter
             // 
@@ -279,7 +279,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
             this.tableLayoutPanelConfigCommands.Controls.Add(this.buttonSaveSettings, 0, 0);
             this.tableLayoutPanelConfigCommands.Controls.Add(this.buttonResetSettings, 1, 0);
             this.tableLayoutPanelConfigCommands.Controls.Add(this.buttonImportSeriesMapping, 2, 0);
-            this.tableLayoutPanelConfigCommands.Controls.Add(this.button1, 3, 0);
+            this.tableLayoutPanelConfigCommands.Controls.Add(this.buttonTestMail, 3, 0);
             this.tableLayoutPanelConfigCommands.Dock = System.Windows.Forms.DockStyle.Bottom;
             this.tableLayoutPanelConfigCommands.Name = "tableLayoutPanelConfigCommands";
             this.tableLayoutPanelConfigCommands.RowCount = 1;
@@ -314,14 +314,14 @@ namespace Garrovel.Xmltv.KissCon.GUI
             this.buttonImportSeriesMapping.UseVisualStyleBackColor = true;
             this.buttonImportSeriesMapping.Click += new System.EventHandler(this.buttonImportSeriesMapping_Click);
             // 
-            // button1
+            // buttonTestMail
             // 
-            this.button1.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.button1.Name = "button1";
-            this.button1.TabIndex = 3;
-            this.button1.Text = "Testmail senden";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.buttonTestMail_Click);
+            this.buttonTestMail.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.buttonTestMail.Name = "buttonTestMail";
+            this.buttonTestMail.TabIndex = 3;
+            this.buttonTestMail.Text = "Testmail senden";
+            this.buttonTestMail.UseVisualStyleBackColor = true;
+            this.buttonTestMail.Click += new System.EventHandler(this.buttonTestMail_Click);
             // 
             // tabPageMapping
             // 
@@ -346,7 +346,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
             // 
             // splitContainerMapping.Panel2
             // 
-            this.splitContainerMapping.Panel2.Controls.Add(this.splitContainer1);
+            this.splitContainerMapping.Panel2.Controls.Add(this.splitContainerShows);
             this.splitContainerMapping.Size = new System.Drawing.Size(886, 520);
             this.splitContainerMapping.SplitterDistance = 360;
             this.splitContainerMapping.TabIndex = 0;
@@ -450,23 +450,23 @@ namespace Garrovel.Xmltv.KissCon.GUI
             this.checkBoxFilterUnmapped.UseVisualStyleBackColor = true;
             this.checkBoxFilterUnmapped.CheckedChanged += new System.EventHandler(this.checkBoxFilterUnmapped_CheckedChanged);
             // 
-            // splitContainer1
+            // splitContainerShows
             // 
-            this.splitContainer1.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.splitContainer1.Name = "splitContainer1";
-            this.splitContainer1.Orientation = System.Windows.Forms.Orientation.Horizontal;
+            this.splitContainerShows.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.splitContainerShows.Name = "splitContainerShows";
+            this.splitContainerShows.Orientation = System.Windows.Forms.Orientation.Horizontal;
             // 
-            // splitContainer1.Panel1
+            // splitContainerShows.Panel1
             // 
-            this.splitContainer1.Panel1.Controls.Add(this.dataGridViewShows);
-            this.splitContainer1.Panel1.Controls.Add(this.panelShowFilter);
+            this.splitContainerShows.Panel1.Controls.Add(this.dataGridViewShows);
+            this.splitContainerShows.Panel1.Controls.Add(this.panelShowFilter);
             // 
-            // splitContainer1.Panel2
+            // splitContainerShows.Panel2
             // 
-            this.splitContainer1.Panel2.Controls.Add(this.dataGridViewShowCategories);
-            this.splitContainer1.Size = new System.Drawing.Size(522, 520);
-            this.splitContainer1.SplitterDistance = 320;
-            this.splitContainer1.TabIndex = 0;
+            this.splitContainerShows.Panel2.Controls.Add(this.dataGridViewShowCategories);
+            this.splitContainerShows.Size = new System.Drawing.Size(522, 520);
+            this.splitContainerShows.SplitterDistance = 320;
+            this.splitContainerShows.TabIndex = 0;
             // 
             // dataGridViewShows
             // 
@@ -864,30 +864,30 @@ namespace Garrovel.Xmltv.KissCon.GUI
             // 
             // tabPageTvm
             // 
-            this.tabPageTvm.Controls.Add(this.splitContainer2);
+            this.tabPageTvm.Controls.Add(this.splitContainerTvm);
             this.tabPageTvm.Name = "tabPageTvm";
             this.tabPageTvm.Padding = new System.Windows.Forms.Padding(3);
             this.tabPageTvm.TabIndex = 4;
             this.tabPageTvm.Text = "TV Movie";
             this.tabPageTvm.UseVisualStyleBackColor = true;
             // 
-            // splitContainer2
+            // splitContainerTvm
             // 
-            this.splitContainer2.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.splitContainer2.Name = "splitContainer2";
-            this.splitContainer2.Orientation = System.Windows.Forms.Orientation.Horizontal;
+            this.splitContainerTvm.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.splitContainerTvm.Name = "splitContainerTvm";
+            this.splitContainerTvm.Orientation = System.Windows.Forms.Orientation.Horizontal;
             // 
-            // splitContainer2.Panel1
+            // splitContainerTvm.Panel1
             // 
-            this.splitContainer2.Panel1.Controls.Add(this.dataGridViewTvmCategories);
-            this.splitContainer2.Panel1.Controls.Add(this.textBoxTvmCategoryFilter);
+            this.splitContainerTvm.Panel1.Controls.Add(this.dataGridViewTvmCategories);
+            this.splitContainerTvm.Panel1.Controls.Add(this.textBoxTvmCategoryFilter);
             // 
-            // splitContainer2.Panel2
+            // splitContainerTvm.Panel2
             // 
-            this.splitContainer2.Panel2.Controls.Add(this.dataGridViewTvmShows);
-            this.splitContainer2.Size = new System.Drawing.Size(886, 560);
-            this.splitContainer2.SplitterDistance = 260;
-            this.splitContainer2.TabIndex = 0;
+            this.splitContainerTvm.Panel2.Controls.Add(this.dataGridViewTvmShows);
+            this.splitContainerTvm.Size = new System.Drawing.Size(886, 560);
+            this.splitContainerTvm.SplitterDistance = 260;
+            this.splitContainerTvm.TabIndex = 0;
             // 
             // dataGridViewTvmCategories
             // 
@@ -1060,10 +1060,10 @@ namespace Garrovel.Xmltv.KissCon.GUI
             ((System.ComponentModel.ISupportInitialize)(this.bindingSourceEitGenres)).EndInit();
             this.panelCategoryFilter.ResumeLayout(false);
             this.panelCategoryFilter.PerformLayout();
-            this.splitContainer1.Panel1.ResumeLayout(false);
-            this.splitContainer1.Panel2.ResumeLayout(false);
-            ((System.ComponentModel.ISupportInitialize)(this.splitContainer1)).EndInit();
-            this.splitContainer1.ResumeLayout(false);
+            this.splitContainerShows.Panel1.ResumeLayout(false);
+            this.splitContainerShows.Panel2.ResumeLayout(false);
+            ((System.ComponentModel.ISupportInitialize)(this.splitContainerShows)).EndInit();
+            this.splitContainerShows.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.dataGridViewShows)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.bindingSourceShows)).EndInit();
             this.panelShowFilter.ResumeLayout(false);
@@ -1079,11 +1079,11 @@ namespace Garrovel.Xmltv.KissCon.GUI
             this.groupBoxSeries.ResumeLayout(false);
             this.panelSeries.ResumeLayout(false);
             this.tabPageTvm.ResumeLayout(false);
-            this.splitContainer2.Panel1.ResumeLayout(false);
-            this.splitContainer2.Panel1.PerformLayout();
-            this.splitContainer2.Panel2.ResumeLayout(false);
-            ((System.ComponentModel.ISupportInitialize)(this.splitContainer2)).EndInit();
-            this.splitContainer2.ResumeLayout(false);
+            this.splitContainerTvm.Panel1.ResumeLayout(false);
+            this.splitContainerTvm.Panel1.PerformLayout();
+            this.splitContainerTvm.Panel2.ResumeLayout(false);
+            ((System.ComponentModel.ISupportInitialize)(this.splitContainerTvm)).EndInit();
+            this.splitContainerTvm.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.dataGridViewTvmCategories)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.bindingSourceTvmCategories)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.dataGridViewTvmShows)).EndInit();

@@ -254,15 +254,15 @@ namespace Garrovel.Xmltv.KissCon.GUI
             e.DrawBackground();
             // Series with unmatched episodes get a beige background unless the item has focus,
             // where the focus colour is kept.
-            if (!e.State.HasFlag(DrawItemState.Focus) && !series.AllEpisodeHavesMatches)
+            if (!e.State.HasFlag(DrawItemState.Focus) && !series.AllEpisodesHaveMatches)
                     graphics.FillRectangle(Brushes.Beige, rect);
 
-                graphics.DrawImage((series.AllEpisodeHavesMatches
+                graphics.DrawImage((series.AllEpisodesHaveMatches
                                     ? Properties.Resources.OK
                                     : Properties.Resources.Warning),
                                    rect.X + 3,
                                    rect.Y + 3);
-                using (var textBrush = new SolidBrush((series.AllEpisodeHavesMatches
+                using (var textBrush = new SolidBrush((series.AllEpisodesHaveMatches
                                                            ? Color.DimGray
                                                            : e.ForeColor)))
                 {

@@ -122,7 +122,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
                         // 1000000. Example: "abc-1234567.jpg" becomes "D1_1234567.jpg", while
                         // "abc-42.jpg" becomes an empty name. Text that doesn't parse also clears
                         // the name.
-                        row.Bilddateiname = int.TryParse(pictureName, out int frameNumber) && frameNumber>1000000 ? "D1_" + pictureName + ".jpg" : string.Empty;
+                        row.Bilddateiname = int.TryParse(pictureName, out int pictureNumber) && pictureNumber>1000000 ? "D1_" + pictureName + ".jpg" : string.Empty;
                     }
                 }
 
@@ -363,10 +363,10 @@ namespace Garrovel.Xmltv.KissCon.GUI
 
                 // continue with GUI mode
                 CheckDirectory(ApplicationDataInfo.FullName);
-                Series.LoadNameReplacments(SeriesMappingPath);
+                Series.LoadNameReplacements(SeriesMappingPath);
                 // On upgrade, the default mappings are loaded after the user's mappings.
                 if (_upgrade)
-                    Series.LoadNameReplacments(DefaultSeriesMappingPath); 
+                    Series.LoadNameReplacements(DefaultSeriesMappingPath); 
                 // data bindings
                 propertyGridSettings.SelectedObject = new Config();
                 // reset updated flag in visual studio debug mode

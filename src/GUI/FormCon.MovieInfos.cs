@@ -33,8 +33,8 @@ namespace Garrovel.Xmltv.KissCon.GUI
                 XmlDocument mappingDocument = new XmlDocument();
                 mappingDocument.Load(sXmlPath);
                 List<string> mappedCategories = mappingDocument.GetElementsByTagName("keyword").Cast<XmlNode>().Select(node => node.InnerText).Distinct().ToList();
-                XmlDocument unmampedDocument = new XmlDocument();
-                unmampedDocument.AppendChild(unmampedDocument.CreateElement("unmapped"));
+                XmlDocument unmappedDocument = new XmlDocument();
+                unmappedDocument.AppendChild(unmappedDocument.CreateElement("unmapped"));
 
                 _xmltvDocument = new XmlDocument();
                 _xmltvDocument.Load(XmltvFilePath);
@@ -51,7 +51,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
                 _unmappedGenre.Clear();
                 foreach (string category in categories.Where(category => !mappedCategories.Contains(category)))
                 {
-                    unmampedDocument.DocumentElement.AppendChild(unmampedDocument.CreateElement("keyword")).InnerText = category;
+                    unmappedDocument.DocumentElement.AppendChild(unmappedDocument.CreateElement("keyword")).InnerText = category;
                     if (!hidden.Contains(category))
                     {
                         backgroundWorkerTransform.ReportProgress(96, string.Format(" kein Mapping für Genre: {0}", category));
@@ -61,8 +61,8 @@ namespace Garrovel.Xmltv.KissCon.GUI
 
                 if (File.Exists(UnmappedPath))
                     File.Delete(UnmappedPath);
-                if (unmampedDocument.DocumentElement.HasChildNodes)
-                    unmampedDocument.Save(UnmappedPath);
+                if (unmappedDocument.DocumentElement.HasChildNodes)
+                    unmappedDocument.Save(UnmappedPath);
                 return true;
             }
             catch (Exception e)
@@ -119,7 +119,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
                 }
                 else
                     proxy = null;
-                var tvdbClient = new TMDbClient("YOUR_TMDB_API_KEY", false, "api.themoviedb.org", null, proxy)
+                var tmdbClient = new TMDbClient("YOUR_TMDB_API_KEY", false, "api.themoviedb.org", null, proxy)
                 {
                     DefaultLanguage = "de"
                 };
@@ -144,7 +144,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
                     TMDbLib.Objects.General.SearchContainer<TMDbLib.Objects.Search.SearchMovie> queryResult = null;
                     try
                     {
-                        var task = tvdbClient.SearchMovieAsync(movie.Name, "de");
+                        var task = tmdbClient.SearchMovieAsync(movie.Name, "de");
                         if (task.Wait(Properties.Settings.Default.TmDbWaitAsync))
                             queryResult = task.Result;
                     }
@@ -176,7 +176,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
                         }
                         try
                         {
-                            var task = tvdbClient.SearchMovieAsync(movie.OriginalName, "de");
+                            var task = tmdbClient.SearchMovieAsync(movie.OriginalName, "de");
                             if (task.Wait(Properties.Settings.Default.TmDbWaitAsync))
                                 queryResult = task.Result;
                         }
@@ -201,7 +201,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
                             }
                             try
                             {
-                                var task = tvdbClient.SearchMovieAsync(movie.OriginalName, "en");
+                                var task = tmdbClient.SearchMovieAsync(movie.OriginalName, "en");
                                 if (task.Wait(Properties.Settings.Default.TmDbWaitAsync))
                                 {
                                     queryResult = task.Result;
@@ -234,7 +234,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
                             }
                             try
                             {
-                                var task = tvdbClient.SearchMovieAsync(splitName, "de");
+                                var task = tmdbClient.SearchMovieAsync(splitName, "de");
                                 if (task.Wait(Properties.Settings.Default.TmDbWaitAsync))
                                 {
                                     queryResult = task.Result;

@@ -47,12 +47,12 @@ namespace Garrovel.Xmltv.KissCon.GUI
 				// format of Show.Key for the lookup below to find them.
 				var groups = tvdatenDataSet.TVDaten.GroupBy(row => (row.IsSeries()?"S:":(row.IsFilm() ? "M:" : "I:")) + row.Sendung);
 
-				var dc = groups.Where(group => validShows.Any(show => group.Key == show.Key)).SelectMany(group => group);
+				var selectedRows = groups.Where(group => validShows.Any(show => group.Key == show.Key)).SelectMany(group => group);
 
 				// Regrouping by name alone merges the kind-specific groups again, so one Series
 				// holds every selected row of that name.
-				var newgroup = dc.GroupBy(row => row.Sendung);
-				ser.AddRange(newgroup.Select(seriesGroup => new Series(seriesGroup.Key, seriesGroup)));
+				var rowGroups = selectedRows.GroupBy(row => row.Sendung);
+				ser.AddRange(rowGroups.Select(seriesGroup => new Series(seriesGroup.Key, seriesGroup)));
 				return ser.OrderBy(newSeries => newSeries.Name).ToList();
 			}
 			catch (Exception ex)

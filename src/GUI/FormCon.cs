@@ -34,7 +34,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
         private TabPage tabPageConverter;
         private TabPage tabPageConfig;
         private Panel panelConverter;
-        private Panel panelRunSeperator;
+        private Panel panelRunSeparator;
         private TabPage tabPageMapping;
         private TableLayoutPanel tableLayoutPanelMappingCommands;
         private Button buttonResetMapping;
@@ -68,7 +68,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
         private DataGridView dataGridViewShows;
         private TextBox textBoxShowFilter;
         private BindingSource bindingSourceShowCategories;
-        private SplitContainer splitContainer1;
+        private SplitContainer splitContainerShows;
         private DataGridView dataGridViewShowCategories;
         private BindingSource bindingSourceAirTimes;
         private Button buttonRemoveUnusedGenres;
@@ -125,7 +125,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
         private CheckBox checkBoxSettingsExpert;
         private CheckBox checkBoxSettingsBasic;
         private Button buttonImportSeriesMapping;
-        private Button button1;
+        private Button buttonTestMail;
         private OpenFileDialog openFileDialogSeriesMapping;
         private TabPage tabPageTvm;
         private BindingSource bindingSourceTvmCategories;
@@ -133,7 +133,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
         private DataGridViewTextBoxColumn genreDataGridViewTextBoxColumn1;
         private DataGridViewTextBoxColumn categoriesDataGridViewTextBoxColumn;
         private DataGridViewTextBoxColumn Keywords;
-        private SplitContainer splitContainer2;
+        private SplitContainer splitContainerTvm;
         private DataGridView dataGridViewTvmShows;
         private BindingSource bindingSourceTvmShows;
         private DataGridViewTextBoxColumn posDataGridViewTextBoxColumn;
@@ -234,7 +234,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
                 tabControlMain.TabPages.Remove(tabPageSeries);
                 tabControlMain.TabPages.Remove(tabPageTvm);
 
-                LoadDefaulEitMapping();
+                LoadDefaultEitMapping();
                 // The clock in Tools is switched on only while a debugger is attached.
                 Tools.Clock.Enabled = System.Diagnostics.Debugger.IsAttached;
             }
@@ -254,7 +254,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
         /// Load the EIT mapping from the common AppData folder
         /// Copy from application files if needed
         /// </summary>
-        private void LoadDefaulEitMapping(bool overwrite = false)
+        private void LoadDefaultEitMapping(bool overwrite = false)
         {
             try
             {
@@ -446,9 +446,9 @@ namespace Garrovel.Xmltv.KissCon.GUI
         /// </summary>
         public static bool IsMatch(string match, string name)
         {
-            var nm = Levenshtein.EditDistance.Simplify(name, Properties.Settings.Default.EpisodeMatchingIgnoredWords);
-            var sm = Levenshtein.EditDistance.Simplify(match, Properties.Settings.Default.EpisodeMatchingIgnoredWords);
-            return IsDirectMatch(sm, nm) || Levenshtein.EditDistance.IsValidDistance(Levenshtein.EditDistance.YetiLevenshtein(sm, nm), name);
+            var nameSimple = Levenshtein.EditDistance.Simplify(name, Properties.Settings.Default.EpisodeMatchingIgnoredWords);
+            var matchSimple = Levenshtein.EditDistance.Simplify(match, Properties.Settings.Default.EpisodeMatchingIgnoredWords);
+            return IsDirectMatch(matchSimple, nameSimple) || Levenshtein.EditDistance.IsValidDistance(Levenshtein.EditDistance.YetiLevenshtein(matchSimple, nameSimple), name);
         }
 
         /// <summary>
@@ -472,7 +472,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
         private void buttonImportSeriesMapping_Click(object sender, EventArgs e)
         {
             if (openFileDialogSeriesMapping.ShowDialog(this) == DialogResult.OK)
-                Code.Series.LoadNameReplacments(openFileDialogSeriesMapping.FileName);
+                Code.Series.LoadNameReplacements(openFileDialogSeriesMapping.FileName);
         }
 
         private void textBoxTvmCategoryFilter_TextChanged(object sender, EventArgs e)
@@ -502,7 +502,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
             // Unused genres are removed before the template is re-copied and the mappings are
             // rebuilt from it.
             RemoveUnusedGenres();
-            LoadDefaulEitMapping(true);
+            LoadDefaultEitMapping(true);
             InitializeMappings();
         }
 

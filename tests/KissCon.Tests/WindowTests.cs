@@ -76,7 +76,7 @@ namespace Garrovel.Xmltv.KissCon.Tests
             using (var mail = LocalServer.Mail())
             {
                 UseMailServer(mail);
-                Get<Button>(form, "button1").PerformClick();
+                Get<Button>(form, "buttonTestMail").PerformClick();
                 Assert.Contains("Subject: KissCon - Testmail", mail.Output);
                 Assert.Contains(MessageBoxes, m => m.StartsWith("Email gesendet"));
             }
