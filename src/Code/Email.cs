@@ -26,7 +26,7 @@ namespace Garrovel.Xmltv.KissCon.Code
                 {
                     msg.To.Add(receiver.Trim());
                 }
-                msg.From = new MailAddress(@from);
+                msg.From = new MailAddress(from);
                 msg.Subject = subject;
                 msg.Body = body;
                 if (attachmentPaths != null)

@@ -699,7 +699,7 @@ namespace Garrovel.Xmltv.KissCon.Code
                     // Reading IsCacheInitialised is done only to trigger the TheTVDB cache setup
                     // before the series are updated. The value itself is not used. The cache is
                     // closed again after the updates, also after an error.
-                    var init = Series.TvDb.IsCacheInitialised;
+                    _ = Series.TvDb.IsCacheInitialised;
                 }
                 _backgroundWorkerTransform.ReportProgress(55, "Liste der Serien und Folgen einlesen...");
                 var allSeries = GetAllSeries();
@@ -1539,7 +1539,7 @@ namespace Garrovel.Xmltv.KissCon.Code
                 {
                     _errorMessage.AppendLine(progressMessage.Message);
                 }
-                this._logMessages += progressMessage.Message + Environment.NewLine;
+                _logMessages += progressMessage.Message + Environment.NewLine;
                 // Values below -1 are logged and mailed but not shown in the message list.
                 if (progress >= -1) Write2Progress(progressMessage);
 
@@ -1759,13 +1759,10 @@ namespace Garrovel.Xmltv.KissCon.Code
                 // plus the name. This is assumed to match Show.Key, so that the same name with a
                 // different type is treated as a separate show.
                 var showGroups = tvdatenDataSet.TVDaten.GroupBy(row => (row.IsSeries() ? "S:" : row.IsFilm() ? "M:" : "I:") + row.Sendung);
-                var selectedRows = showGroups.Where(group => validShows.Any(show => @group.Key == show.Key)).SelectMany(@group => @group);
+                var selectedRows = showGroups.Where(group => validShows.Any(show => group.Key == show.Key)).SelectMany(group => group);
                 var rowGroups =
                     selectedRows.GroupBy(row => row.Sendung);
-                var series = rowGroups.Select(seriesGroup => new Series(seriesGroup.Key, seriesGroup)).ToList();
-                var serieses = series.OrderBy(newSeries => newSeries.Name).ToList();
-
-                return serieses;
+                return rowGroups.Select(seriesGroup => new Series(seriesGroup.Key, seriesGroup)).OrderBy(newSeries => newSeries.Name).ToList();
             }
             catch (Exception e)
             {

@@ -282,7 +282,7 @@ namespace Garrovel.Xmltv.KissCon.Code
                 _movieElement.Save(cachePath.FullName);
                 try
                 {
-                    var doc = XElement.Load(cachePath.FullName);
+                    XElement.Load(cachePath.FullName);
                     if (File.Exists(_cachePath))
                         File.Delete(_cachePath);
                     cachePath.CopyTo(_cachePath, true);

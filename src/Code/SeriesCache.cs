@@ -332,7 +332,7 @@ namespace Garrovel.Xmltv.KissCon.Code {
                 _seriesElement.Save(tempFile.FullName);
 
                 try {
-                    XElement serieslist = XElement.Load(tempFile.FullName);
+                    XElement.Load(tempFile.FullName);
                     if (File.Exists(_cachePath)) {
                         File.Delete(_cachePath);
                     }

@@ -36,7 +36,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
                 {
                     // Reading this property is done only for its side effect, so the TheTVDB cache
                     // is set up before any series update runs.
-                    bool dummy = Series.TvDb.IsCacheInitialised;
+                    _ = Series.TvDb.IsCacheInitialised;
                 }
                 backgroundWorkerTransform.ReportProgress(55, "Liste der Serien und Folgen einlesen...");
                 var allSerien = GetAllSeries();
@@ -316,7 +316,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
                 var sidBuiltinUser = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
 
                 // Get the NTAccount for the BuiltinUserSid
-                var ntAccount = (NTAccount)sidBuiltinUser.Translate(typeof(NTAccount));
+                var ntAccount = sidBuiltinUser.Translate(typeof(NTAccount));
                 AddDirectorySecurity(path, ntAccount.ToString(), FileSystemRights.Modify, AccessControlType.Allow);
             }
             catch (Exception ex)

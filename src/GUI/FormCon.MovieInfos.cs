@@ -281,7 +281,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
                                 if (Debugger.IsAttached)
                                     Debugger.Break();
                                 Console.WriteLine(ex);
-                                _backgroundWorkerTransform.ReportProgress(-1, $"Beim Aktualisieren des Caches ist ein Fehler aufgetreten! Film: {movie.Name} ({@group.Key})");
+                                _backgroundWorkerTransform.ReportProgress(-1, $"Beim Aktualisieren des Caches ist ein Fehler aufgetreten! Film: {movie.Name} ({group.Key})");
                             }
                         foreach (var row in group)
                         {

@@ -39,9 +39,6 @@ namespace Garrovel.Xmltv.KissCon.GUI
 				var validShows = tvdatenDataSet.TVDaten.Where(row => genres.Contains(row.GetExtendedGenre()) && !seriesFalse.Any(series => series.IsMatch(row)) && !seriesTrue.Any(series => series.IsMatch(row)) && !string.IsNullOrWhiteSpace(row.Sendung) && !string.IsNullOrWhiteSpace(row.GetKey())).Select(row => new Show(row.Sendung, row.IsFilm() , row.IsSeries())).Distinct().ToList();
 				validShows.AddRange(seriesTrue);
 
-				List<Series> ser = new List<Series>();
-
-
 				// The group key prefixes the show name with its kind ("S:", "M:" or "I:"), so the
 				// same name as a series and as a film form separate groups; it has to match the
 				// format of Show.Key for the lookup below to find them.
@@ -52,8 +49,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
 				// Regrouping by name alone merges the kind-specific groups again, so one Series
 				// holds every selected row of that name.
 				var rowGroups = selectedRows.GroupBy(row => row.Sendung);
-				ser.AddRange(rowGroups.Select(seriesGroup => new Series(seriesGroup.Key, seriesGroup)));
-				return ser.OrderBy(newSeries => newSeries.Name).ToList();
+				return rowGroups.Select(seriesGroup => new Series(seriesGroup.Key, seriesGroup)).OrderBy(newSeries => newSeries.Name).ToList();
 			}
 			catch (Exception ex)
 			{

@@ -462,11 +462,10 @@ namespace Garrovel.Xmltv.KissCon.GUI
                 string.IsNullOrWhiteSpace(name) ||
                 match.Length < 4 ||
                 name.Length < 4) return false;
-            var isMatch = match.StartsWith(name) ||
-                          name.StartsWith(match) ||
-                          match.EndsWith(name) ||
-                          name.EndsWith(match);
-            return isMatch;
+            return match.StartsWith(name) ||
+                   name.StartsWith(match) ||
+                   match.EndsWith(name) ||
+                   name.EndsWith(match);
         }
 
         private void buttonImportSeriesMapping_Click(object sender, EventArgs e)
