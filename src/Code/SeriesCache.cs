@@ -271,7 +271,7 @@ namespace Garrovel.Xmltv.KissCon.Code {
                         // UpdateEpisodeInternal ignores IDs of zero or less when writing. Add
                         // throws if an ID attribute already exists, and that sends the file to
                         // ".err".
-                        if (version < 1) {
+                        if (version < CacheVersion) {
                             // This is a lazy query, so it sees only the series that are left after
                             // pruning.
                             foreach (XElement seriesElement in seriesElements) {
@@ -288,7 +288,7 @@ namespace Garrovel.Xmltv.KissCon.Code {
                                     episodeElement.Add(new XAttribute("matchEpisodeId", 0));
                                 }
                             }
-                            version = 1;
+                            version = CacheVersion;
                             _seriesElement.SetAttributeValue("version", version);
                         }
                     }
