@@ -17,7 +17,7 @@ namespace Garrovel.Xmltv.KissCon.GUI
 {
     public partial class FormCon : Form
     {
-        #region MethodenMethoden
+        #region Methoden
 
         private bool CheckDvbLinkMapping()
         {
