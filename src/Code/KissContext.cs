@@ -563,14 +563,14 @@ namespace Garrovel.Xmltv.KissCon.Code
 
                     // Airings of the same title are grouped by production year, so remakes that
                     // share a name can each match a different TMDb entry.
-                    foreach (var herstellungsjahr in movie.Rows.GroupBy(row => row.Herstellungsjahr))
+                    foreach (var yearGroup in movie.Rows.GroupBy(row => row.Herstellungsjahr))
                     {
                         // A missing production year is treated as the current year, which favours
                         // the newest release. Convert.ToInt32 throws on a non-numeric year, and
                         // that error ends the whole movie pass through the outer catch.
-                        var movieYear = string.IsNullOrWhiteSpace(herstellungsjahr.Key)
+                        var movieYear = string.IsNullOrWhiteSpace(yearGroup.Key)
                             ? DateTime.Now.Year
-                            : Convert.ToInt32(herstellungsjahr.Key);
+                            : Convert.ToInt32(yearGroup.Key);
                         List<TMDbLib.Objects.Search.SearchMovie> searchResults;
                         try
                         {
@@ -599,7 +599,7 @@ namespace Garrovel.Xmltv.KissCon.Code
                             try
                             {
                                 Movie.LocalMovieCache.UpdateMovie(movie.Name,
-                                    string.IsNullOrWhiteSpace(herstellungsjahr.Key) ? "-" : herstellungsjahr.Key,
+                                    string.IsNullOrWhiteSpace(yearGroup.Key) ? "-" : yearGroup.Key,
                                     bestSearchResult.Title, bestSearchResult.ReleaseDate.HasValue ? bestSearchResult.ReleaseDate.Value.Year : -1
                                     , 0, bestSearchResult.PosterPath, bestSearchResult.VoteAverage,
                                     bestSearchResult.VoteCount);
@@ -608,10 +608,10 @@ namespace Garrovel.Xmltv.KissCon.Code
                             {
                                 if (Debugger.IsAttached) Debugger.Break();
                                 Console.WriteLine(e);
-                                _backgroundWorkerTransform.ReportProgress(-1, "Beim Aktualisieren des Caches ist ein Fehler aufgetreten! Film: " + movie.Name + " (" + herstellungsjahr.Key + ")");
+                                _backgroundWorkerTransform.ReportProgress(-1, "Beim Aktualisieren des Caches ist ein Fehler aufgetreten! Film: " + movie.Name + " (" + yearGroup.Key + ")");
                             }
                         }
-                        foreach (var row in herstellungsjahr)
+                        foreach (var row in yearGroup)
                         {
                             // Originalbild überschreiben, nur wenn kein Bild vorhanden
                             if (!string.IsNullOrWhiteSpace(bestSearchResult.PosterPath) &&
@@ -634,9 +634,9 @@ namespace Garrovel.Xmltv.KissCon.Code
                             movie.CompleteRows.Add(row);
                         }
                     }
-                    foreach (var herstellungsjahr in movie.Rows.GroupBy(row => row.Herstellungsjahr))
+                    foreach (var yearGroup in movie.Rows.GroupBy(row => row.Herstellungsjahr))
                         _backgroundWorkerTransform.ReportProgress(65,
-                            $"  [!] ({herstellungsjahr.Key}) Film: '{herstellungsjahr.First().Sendung}' [{herstellungsjahr.First().Herstellungsland}] auf {herstellungsjahr.First().SenderKennung}");
+                            $"  [!] ({yearGroup.Key}) Film: '{yearGroup.First().Sendung}' [{yearGroup.First().Herstellungsland}] auf {yearGroup.First().SenderKennung}");
                 }
                 Movie.LocalMovieCache.Save();
                 // This counts movies that still have unmatched rows. The mail report shows it as
